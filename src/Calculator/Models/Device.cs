@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Calculator.Common.Enums;
+using Calculator.Common.Enums.Extensions;
+using Calculator.Common.Items;
+using Calculator.Models.Base;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Newtonsoft.Json;
+
+namespace Calculator.Models;
+
+public partial class Device : PanelChild
+{
+    [JsonIgnore]
+    public DeviceItem DeviceItem => DeviceItem.DeviceItems[Name];
+
+    [JsonIgnore]
+    public double TotalResistance => Math.Round(LineLength * Cable.Resistivity, 4);
+    public override string NameString => Name.GetNameAttribute();
+    public override bool HasChildren => DeviceItem.HasChildren;
+
+    public Device Clone(PanelChild parent)
+    {
+        var deviceItem = new Device
+        {
+            Name = Name,
+            AlternationCount = AlternationCount,
+            LineLength = LineLength,
+            AddressesUsed = AddressesUsed,
+            Cable = Cable,
+            Consumption = Consumption,
+            ConsumptionAlarm = ConsumptionAlarm,
+            ConsumptionFaultProtection = ConsumptionFaultProtection,
+            ConsumptionFaultProtectionAlarm = ConsumptionFaultProtectionAlarm,
+            FullLineResistance = FullLineResistance,
+            SublineRootElement = parent,
+            TotalLength = TotalLength,
+            Voltage = Voltage,
+            VoltageAlarm = VoltageAlarm
+        };
+
+        foreach (var child in Children)
+        {
+            deviceItem.Children.Add(child.Clone(deviceItem));
+        }
+
+        return deviceItem;
+    }
+
+    private void ValidateElement(string property)
+    {
+        var propertyParams = new Dictionary<string, (double MaxValue, double CurrentValue)>
+        {
+            [nameof(TotalLength)] = (3000d, TotalLength),
+            [nameof(LineLength)] = (3000d, LineLength),
+            [nameof(FullLineResistance)] = (200d, FullLineResistance),
+            [nameof(Voltage)] = (6d, Voltage),
+            [nameof(VoltageAlarm)] = (6d, VoltageAlarm),
+            [nameof(Consumption)] = (250d, Consumption),
+            [nameof(ConsumptionAlarm)] = (250d, ConsumptionAlarm),
+            [nameof(ConsumptionFaultProtection)] = (250d, ConsumptionFaultProtection),
+        };
+
+        ClearErrors(property);
+
+        if (propertyParams[property].CurrentValue > propertyParams[property].MaxValue)
+        {
+            AddError(property, "Превышен допустимый параметр!");
+        }
+
+        if (PropertyErrors.Any(pError => pError.Key != nameof(NameString) && pError.Key != nameof(Name)))
+        {
+            AddError(nameof(NameString), "У элемента некорректные параметры!");
+            AddError(nameof(Name), "У элемента некорректные параметры!");
+        }
+        else
+        {
+            ClearErrors(nameof(NameString));
+            ClearErrors(nameof(Name));
+        }
+
+        SetParentError();
+    }
+
+    partial void OnLineLengthChanged(double oldValue, double newValue) => ValidateElement(nameof(LineLength));
+
+    partial void OnConsumptionChanged(double oldValue, double newValue) => ValidateElement(nameof(Consumption));
+
+    partial void OnConsumptionAlarmChanged(double oldValue, double newValue) => ValidateElement(nameof(ConsumptionAlarm));
+
+    partial void OnConsumptionFaultProtectionChanged(double oldValue, double newValue) => ValidateElement(nameof(ConsumptionFaultProtection));
+
+    partial void OnTotalLengthChanged(double oldValue, double newValue) => ValidateElement(nameof(TotalLength));
+
+    partial void OnFullLineResistanceChanged(double oldValue, double newValue) => ValidateElement(nameof(FullLineResistance));
+
+    partial void OnVoltageChanged(double oldValue, double newValue) => ValidateElement(nameof(Voltage));
+
+    partial void OnVoltageAlarmChanged(double oldValue, double newValue) => ValidateElement(nameof(VoltageAlarm));
+
+    [ObservableProperty]
+    private int alternationCount;
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(TotalResistance))]
+    private double lineLength;
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(TotalResistance))]
+    private Cable cable = default!;
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(DeviceItem))]
+    [NotifyPropertyChangedFor(nameof(NameString))]
+    private EDeviceType name;
+
+    [ObservableProperty]
+    private double consumption;
+
+    [ObservableProperty]
+    private double consumptionAlarm;
+
+    [ObservableProperty]
+    private double consumptionFaultProtection;
+
+    [ObservableProperty]
+    private double consumptionFaultProtectionAlarm;
+
+    [ObservableProperty]
+    private double totalLength;
+
+    [ObservableProperty]
+    private double fullLineResistance;
+
+    [ObservableProperty]
+    private PanelChild sublineRootElement = default!;
+
+    [ObservableProperty]
+    private int addressesUsed;
+
+    [ObservableProperty]
+    private double voltage;
+
+    [ObservableProperty]
+    private double voltageAlarm;
+}

@@ -1,0 +1,19 @@
+using Avalonia.Controls;
+using System.Diagnostics.CodeAnalysis;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Eremex.AvaloniaUI.Controls.Common;
+using Eremex.AvaloniaUI.Controls.Editors;
+using Eremex.AvaloniaUI.Controls.Grids;
+using Calculator.Services.Messages;
+using Calculator.ViewModels;
+
+namespace Calculator.Views;
+
+public partial class AddPanelWindow : MxWindow
+{
+    public AddPanelWindow()
+    {
+        InitializeComponent();
+    }
+}
