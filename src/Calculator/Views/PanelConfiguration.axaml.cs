@@ -1,8 +1,5 @@
 using Avalonia.Controls;
-using Calculator.Extensions;
-using Calculator.Functions;
 using Calculator.Models;
-using Calculator.Mvvm;
 using Calculator.ViewModels;
 using CommunityToolkit.Mvvm.Input;
 using Eremex.AvaloniaUI.Controls.DataGrid;

@@ -4,8 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using Eremex.AvaloniaUI.Controls.Common;
 using Eremex.AvaloniaUI.Controls.Editors;
-using Eremex.AvaloniaUI.Controls.Grids;
-using Calculator.Services.Messages;
 using Calculator.ViewModels;
 
 namespace Calculator.Views;

@@ -10,11 +10,6 @@ namespace Calculator.Views;
 
 public partial class PanelConfiguration : UserControl
 {
-    public PanelConfiguration()
-    {
-        InitializeComponent();
-    }
-
     protected override void OnPointerPressed(PointerPressedEventArgs e)
     {
         base.OnPointerPressed(e);

@@ -15,12 +15,12 @@ namespace Calculator.Common.Enums.Extensions
             }
             return resourceKeyProperty.GetMethod != null ? (string)resourceKeyProperty.GetMethod.Invoke(null, null) : resourceKey;
         }
-        public static string GetNameAttribute(object current)
+        public static string GetNameAttribute(this object current)
         {
             return GetDisplayValue(current, "Name");
         }
 
-        public static string GetDescriptionAttribute(object current)
+        public static string GetDescriptionAttribute(this object current)
         {
             return GetDisplayValue(current, "Description");
         }

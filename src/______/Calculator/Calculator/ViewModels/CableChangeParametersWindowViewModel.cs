@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Calculator.Models.Base;
 using Calculator.Models;
+using Calculator.Common.Enums;
 
 namespace Calculator.ViewModels;
 
@@ -38,7 +39,7 @@ public partial class CableChangeParametersWindowViewModel : ViewModelBase
 
         ChangeCableWithChildrenDevices(SelectedChannel);
 
-        if (SelectedChannel.Name == ChannelNameTypes.Line1)
+        if (SelectedChannel.Name == ELineName.Line1)
         {
             if (ShouldChangeCableType)
             {

@@ -3,10 +3,10 @@ using System.Linq;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Calculator.Models;
+using Calculator.Common.Extensions;
 using Eremex.AvaloniaUI.AvaloniaCompiler.AutoViewLocator.Infrastructure;
 using Eremex.AvaloniaUI.Controls;
 using Eremex.AvaloniaUI.Controls.DataGrid;
-using Eremex.AvaloniaUI.Controls.Utils;
 
 namespace Calculator.ViewModels;
 
@@ -50,14 +50,14 @@ public partial class CablesWindowViewModel : ViewModelBase
             return;
         }
 
-        _configuration.Panels.ForEach(item =>
+        _configuration.Panels.ForEachM(item =>
         {
             if (item.Cable == SelectedCable)
             {
                 item.Cable = firstCable;
             }
 
-            item.Channels.ForEach(it =>
+            item.Channels.ForEachM(it =>
             {
                 foreach (var child in it.Children)
                 {
@@ -67,7 +67,7 @@ public partial class CablesWindowViewModel : ViewModelBase
         });
 
         Configuration.Cables.Remove(SelectedCable);
-        _panels.ForEach(item => item.Calc());
+        _panels.ForEachM(item => item.Calc());
 
         void SetCableToChild(Device device)
         {
@@ -93,7 +93,7 @@ public partial class CablesWindowViewModel : ViewModelBase
     {
         if (e.Column.FieldName == nameof(Cable.Resistivity))
         {
-            _panels.ForEach(item => item.Calc());
+            _panels.ForEachM(item => item.Calc());
         }
     }
 
