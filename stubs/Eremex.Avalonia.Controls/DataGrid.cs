@@ -93,10 +93,10 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
             }
             else
             {
-                editor = new TextBox { IsReadOnly = IsReadOnly };
+                editor = new TextBox();
                 valueProperty = TextBox.TextProperty;
             }
-            editor.Bind(valueProperty, new Binding(FieldName) { Mode = IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay });
+            editor.Bind(valueProperty, new Binding(FieldName) { Mode = BindingMode.TwoWay });
             editor.PropertyChanged += (_, e) =>
             {
                 if (e.Property == valueProperty && editor.IsKeyboardFocusWithin && editor.DataContext is { } row)

@@ -37,6 +37,7 @@ public partial class MainViewModel : ViewModelBase
 {
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(SaveCurrentFileConfigurationCommand))]
+    [NotifyCanExecuteChangedFor(nameof(SaveConfigurationCommand))]
     private string filePath;
     
     [ObservableProperty]
@@ -93,6 +94,8 @@ public partial class MainViewModel : ViewModelBase
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(RemovePanelCommand))]
     [NotifyCanExecuteChangedFor(nameof(CopyPanelCommand))]
+    [NotifyCanExecuteChangedFor(nameof(SaveConfigurationCommand))]
+    [NotifyCanExecuteChangedFor(nameof(SaveCurrentFileConfigurationCommand))]
     private PanelConfigurationViewModel? selectedPanel;
     
     private readonly Dictionary<PanelConfigurationViewModel, PanelConfiguration> views = new();
