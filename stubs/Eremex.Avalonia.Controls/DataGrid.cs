@@ -1,17 +1,19 @@
 // Stand-in for the Eremex data grid (Eremex.Avalonia.Controls, not served here): Avalonia's DataGrid with
-// template columns. A column with a CellTemplate sees its item as `Row`; a column with only a FieldName
-// gets a text or spin editor bound to that field. A user's edit raises CellValueChanged.
+// template columns. Every cell sees its item as `Row`; a column with only a FieldName gets a text or spin editor
+// bound to that field. A user's edit of a cell's editor raises CellValueChanged.
 using System;
+using System.Globalization;
+using System.Linq;
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.Primitives;
-using Avalonia.Controls.Templates;
 using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.LogicalTree;
 using Eremex.AvaloniaUI.Controls.Editors;
 
 namespace Eremex.AvaloniaUI.Controls.DataGrid
 {
-    /// <summary>What a cell template sees: the item of its row.</summary>
+    /// <summary>What a cell sees: the item of its row.</summary>
     public class GridCellData(object row)
     {
         public object Row { get; } = row;
@@ -54,7 +56,7 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
             {
                 SelectedItem = FocusedItem;
             }
-            else if (change.Property == SelectedItemProperty)
+            else if (change.Property == SelectedItemProperty && SelectedItem is not null)
             {
                 FocusedItem = SelectedItem;
             }
@@ -63,47 +65,43 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
 
     public class GridColumn : DataGridTemplateColumn
     {
+        private static readonly IValueConverter ToCellData =
+            new FuncValueConverter<object?, GridCellData?>(row => row is null or GridCellData ? row as GridCellData : new GridCellData(row));
+
         public string? FieldName { get; set; }
+
+        public bool ReadOnly { get; set; }
 
         public AvaloniaObject? EditorProperties { get; set; }
 
-        /// <summary>Items for a combo box cell (the column's editor then picks one of them).</summary>
-        public System.Collections.IEnumerable? EditorItemsSource { get; set; }
-
         protected override Control GenerateElement(DataGridCell cell, object dataItem)
         {
-            if (CellTemplate is not null)
+            var content = CellTemplate?.Build(dataItem) ?? DefaultEditor();
+            content.Bind(StyledElement.DataContextProperty, new Binding("DataContext") { Source = cell, Converter = ToCellData });
+            foreach (var editor in content.GetSelfAndLogicalDescendants().OfType<Control>())
             {
-                var content = CellTemplate.Build(dataItem) ?? new TextBlock();
-                content.DataContext = new GridCellData(dataItem);
-                return content;
-            }
-
-            Control editor;
-            AvaloniaProperty valueProperty;
-            if (EditorProperties is SpinEditorProperties spin)
-            {
-                editor = new NumericUpDown { Minimum = spin.Minimum, Maximum = spin.Maximum, Increment = spin.Increment, FormatString = spin.DisplayFormatString?.Replace("{0:", "").TrimEnd('}') ?? string.Empty };
-                valueProperty = NumericUpDown.ValueProperty;
-            }
-            else if (EditorItemsSource is not null)
-            {
-                editor = new ComboBox { ItemsSource = EditorItemsSource, DisplayMemberBinding = new Binding("Name") };
-                valueProperty = SelectingItemsControl.SelectedItemProperty;
-            }
-            else
-            {
-                editor = new TextBox();
-                valueProperty = TextBox.TextProperty;
-            }
-            editor.Bind(valueProperty, new Binding(FieldName) { Mode = BindingMode.TwoWay });
-            editor.PropertyChanged += (_, e) =>
-            {
-                if (e.Property == valueProperty && editor.IsKeyboardFocusWithin && editor.DataContext is { } row)
+                editor.PropertyChanged += (_, e) =>
                 {
-                    (OwningGrid as DataGridControl)?.RaiseCellValueChanged(this, row);
-                }
-            };
+                    if (e.Property == BaseEditor.EditorValueProperty && editor.IsKeyboardFocusWithin && content.DataContext is GridCellData data)
+                    {
+                        (OwningGrid as DataGridControl)?.RaiseCellValueChanged(this, data.Row);
+                    }
+                };
+            }
+            return content;
+        }
+
+        private Control DefaultEditor()
+        {
+            var path = $"{nameof(GridCellData.Row)}.{FieldName}";
+            if (ReadOnly)
+            {
+                return new TextBlock { [!TextBlock.TextProperty] = new Binding(path), VerticalAlignment = global::Avalonia.Layout.VerticalAlignment.Center, Margin = new Thickness(6, 0) };
+            }
+            Control editor = EditorProperties is SpinEditorProperties spin
+                ? new SpinEditor { Minimum = spin.Minimum, Maximum = spin.Maximum, Increment = spin.Increment, FormatString = spin.DisplayFormatString?.Replace("{0:", "").TrimEnd('}') ?? string.Empty }
+                : new TextEditor();
+            editor.Bind(BaseEditor.EditorValueProperty, new Binding(path) { Mode = BindingMode.TwoWay });
             return editor;
         }
     }

@@ -152,23 +152,23 @@ namespace Eremex.AvaloniaUI.Controls.Editors
 
         public object? EditorValue { get => GetValue(EditorValueProperty); set => SetValue(EditorValueProperty, value); }
 
-        public string? DisplayMember { get; set; }
+        public string? DisplayMember
+        {
+            get => (DisplayMemberBinding as Binding)?.Path;
+            set => DisplayMemberBinding = value is null ? null : new Binding(value);
+        }
 
         public string? ValueMember { get; set; }
 
         public bool IsTextEditable { get; set; }
 
-        protected override void OnInitialized()
-        {
-            base.OnInitialized();
-            if (ItemTemplate is null && DisplayMember is not null)
-            {
-                DisplayMemberBinding = new Binding(DisplayMember);
-            }
-        }
-
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {
+            if (change.Property == ItemTemplateProperty && ItemTemplate is not null)
+            {
+                // An item template shows the items in place of the display member.
+                DisplayMemberBinding = null;
+            }
             base.OnPropertyChanged(change);
             if (change.Property == EditorValueProperty || change.Property == ItemsSourceProperty)
             {

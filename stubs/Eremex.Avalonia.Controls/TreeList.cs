@@ -53,6 +53,7 @@ namespace Eremex.AvaloniaUI.Controls.TreeList
             AddHandler(PointerMovedEvent, OnPointerMovedForDrag, RoutingStrategies.Tunnel);
             AddHandler(DragDrop.DragOverEvent, (_, e) => e.DragEffects = RaiseDrag(DragOver, e));
             AddHandler(DragDrop.DropEvent, (_, e) => e.DragEffects = RaiseDrag(Drop, e));
+            ContainerPrepared += (_, e) => ((TreeViewItem)e.Container).IsExpanded |= AutoExpandAllNodes;
         }
 
         protected override Type StyleKeyOverride => typeof(TreeView);
@@ -63,6 +64,8 @@ namespace Eremex.AvaloniaUI.Controls.TreeList
         public event EventHandler<TreeListCompleteDragDropEventArgs>? CompleteDragDrop;
 
         public object? FocusedItem { get => GetValue(FocusedItemProperty); set => SetValue(FocusedItemProperty, value); }
+
+        public bool AutoExpandAllNodes { get; set; }
 
         /// <summary>Starts dragging the selected items: raises StartDrag, and unless it is cancelled, DragDrop.DoDragDrop.</summary>
         public async void BeginDrag(PointerEventArgs pointer)

@@ -182,6 +182,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
     private void SelectedElements_OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         EditUsedAddressesCountCommand.NotifyCanExecuteChanged();
+        CopyDevicesCommand.NotifyCanExecuteChanged();
     }
 
     [RelayCommand(CanExecute = nameof(CanCopyDevice))]
@@ -349,6 +350,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
         }
 
         Calc();
+        CalcCountAddress();
     }
 
     private bool CanEditAddressesUsed()
