@@ -39,7 +39,7 @@ public partial class CableChangeParametersWindowViewModel : ViewModelBase
 
         ChangeCableWithChildrenDevices(SelectedChannel);
 
-        if (SelectedChannel.Name == ELineName.Line1)
+        if (SelectedChannel.Name == ELineName.LineRing)
         {
             if (ShouldChangeCableType)
             {
