@@ -22,7 +22,7 @@ public abstract partial class PanelChild : ObservableObject
     private ObservableCollection<Device> children = [];
 
     [JsonIgnore]
-    public Dictionary<string, List<string>> PropertyErrors { get; } = [];
+    public Dictionary<string, List<string>> PropertyErrors { get; private set; } = [];
 
     public void AddError(string propertyName, string error)
     {
@@ -37,15 +37,24 @@ public abstract partial class PanelChild : ObservableObject
         }
 
         errors.Add(error);
-        OnPropertyChanged(nameof(PropertyErrors));
+        OnPropertyErrorsChanged();
     }
 
     public void ClearErrors(string propertyName)
     {
         if (PropertyErrors.Remove(propertyName))
         {
-            OnPropertyChanged(nameof(PropertyErrors));
+            OnPropertyErrorsChanged();
         }
+    }
+
+    /// <summary>
+    /// Отдаёт привязкам новый словарь ошибок, чтобы они перечитали его по ключам.
+    /// </summary>
+    private void OnPropertyErrorsChanged()
+    {
+        PropertyErrors = new Dictionary<string, List<string>>(PropertyErrors);
+        OnPropertyChanged(nameof(PropertyErrors));
     }
 
     /// <summary>
@@ -70,7 +79,7 @@ public abstract partial class PanelChild : ObservableObject
                 parent.PropertyErrors.Remove(nameof(NameString));
             }
 
-            parent.OnPropertyChanged(nameof(PropertyErrors));
+            parent.OnPropertyErrorsChanged();
         }
 
         parent.SetParentError();
