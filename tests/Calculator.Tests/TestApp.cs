@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Automation.Peers;
 using Avalonia.Automation.Provider;
@@ -14,6 +15,7 @@ using Calculator;
 using Calculator.Tests;
 using Calculator.ViewModels;
 using Calculator.Views;
+using Eremex.AvaloniaUI.Controls.Common;
 
 [assembly: AvaloniaTestApplication(typeof(TestApp))]
 [assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
@@ -74,6 +76,29 @@ public static class TestApp
     /// </summary>
     public static void AnswerMessageBox(string buttonText) =>
         OnDialog<Window>(dialog => Press(dialog, buttonText));
+
+    /// <summary>
+    /// Runs a command, answering with OK any message box that it shows meanwhile.
+    /// </summary>
+    public static async Task OkToMessageBoxesDuring(Func<Task> command)
+    {
+        var timer = new DispatcherTimer(TimeSpan.FromMilliseconds(20), DispatcherPriority.Background, (_, _) =>
+        {
+            if (lifetime.Windows.LastOrDefault(window => window is not MxWindow) is { } box)
+            {
+                Press(box, "ОК");
+            }
+        });
+        timer.Start();
+        try
+        {
+            await command();
+        }
+        finally
+        {
+            timer.Stop();
+        }
+    }
 
     /// <summary>
     /// Presses the button with this text in the window, as a click does.
