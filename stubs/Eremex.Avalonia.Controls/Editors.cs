@@ -34,7 +34,20 @@ namespace Eremex.AvaloniaUI.Controls.Editors
         internal static void ShowError(Control editor, string? error) =>
             DataValidationErrors.SetErrors(editor, string.IsNullOrEmpty(error) ? null : new object[] { error });
 
-        internal static object? ValueOf(object? item, string? valueMember) => item switch
+        /// <summary>Keeps a selector's EditorValue and its selected item in step.</summary>
+        internal static void SyncSelection(SelectingItemsControl editor, AvaloniaPropertyChangedEventArgs change, string? valueMember)
+        {
+            if (change.Property == EditorValueProperty || change.Property == ItemsControl.ItemsSourceProperty)
+            {
+                editor.SelectedItem = ItemOf(editor.ItemsSource, editor.GetValue(EditorValueProperty), valueMember);
+            }
+            else if (change.Property == SelectingItemsControl.SelectedItemProperty && editor.SelectedItem is not null)
+            {
+                editor.SetValue(EditorValueProperty, ValueOf(editor.SelectedItem, valueMember));
+            }
+        }
+
+        private static object? ValueOf(object? item, string? valueMember) => item switch
         {
             null => null,
             _ when !string.IsNullOrEmpty(valueMember) => item.GetType().GetProperty(valueMember)?.GetValue(item),
@@ -42,7 +55,7 @@ namespace Eremex.AvaloniaUI.Controls.Editors
             _ => item
         };
 
-        internal static object? ItemOf(IEnumerable? items, object? value, string? valueMember) =>
+        private static object? ItemOf(IEnumerable? items, object? value, string? valueMember) =>
             items?.Cast<object?>().FirstOrDefault(item => Equals(ValueOf(item, valueMember), value));
     }
 
@@ -170,14 +183,7 @@ namespace Eremex.AvaloniaUI.Controls.Editors
                 DisplayMemberBinding = null;
             }
             base.OnPropertyChanged(change);
-            if (change.Property == EditorValueProperty || change.Property == ItemsSourceProperty)
-            {
-                SelectedItem = BaseEditor.ItemOf(ItemsSource, EditorValue, ValueMember);
-            }
-            else if (change.Property == SelectedItemProperty && SelectedItem is not null)
-            {
-                EditorValue = BaseEditor.ValueOf(SelectedItem, ValueMember);
-            }
+            BaseEditor.SyncSelection(this, change, ValueMember);
         }
     }
 
@@ -203,14 +209,7 @@ namespace Eremex.AvaloniaUI.Controls.Editors
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {
             base.OnPropertyChanged(change);
-            if (change.Property == EditorValueProperty || change.Property == ItemsSourceProperty)
-            {
-                SelectedItem = BaseEditor.ItemOf(ItemsSource, EditorValue, ValueMember);
-            }
-            else if (change.Property == SelectedItemProperty && SelectedItem is not null)
-            {
-                EditorValue = BaseEditor.ValueOf(SelectedItem, ValueMember);
-            }
+            BaseEditor.SyncSelection(this, change, ValueMember);
         }
     }
 
