@@ -9,6 +9,7 @@ using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using Eremex.AvaloniaUI.Controls.Editors;
 
 namespace Eremex.AvaloniaUI.Controls.DataGrid
@@ -34,6 +35,14 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
         {
             CanUserResizeColumns = true;
             HeadersVisibility = DataGridHeadersVisibility.Column;
+            // A click into a cell's editor focuses its row's item, as a click on the row does.
+            AddHandler(GotFocusEvent, (_, e) =>
+            {
+                if ((e.Source as Visual)?.FindAncestorOfType<DataGridRow>() is { DataContext: { } item })
+                {
+                    SelectedItem = item;
+                }
+            });
         }
 
         protected override Type StyleKeyOverride => typeof(global::Avalonia.Controls.DataGrid);
