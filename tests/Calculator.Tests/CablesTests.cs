@@ -6,7 +6,7 @@ using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
 using Calculator.Common.Enums;
 using Calculator.Views;
-using Eremex.AvaloniaUI.Controls.DataGrid;
+using Eremex.AvaloniaUI.Controls.Editors;
 using Xunit;
 
 namespace Calculator.Tests;
@@ -36,7 +36,7 @@ public class CablesTests
             Assert.Equal(20, panel.Panel.Channels[0].Children[0].TotalResistance);
             Assert.Equal(40.2, panel.LineR1);
 
-            TestApp.Find<DataGridControl>(cables).FocusedItem = first;
+            cables.GetVisualDescendants().OfType<TextEditor>().First().Focus();
             TestApp.AnswerMessageBox("Да");
             TestApp.Press(buttons[1]);
             cables.Close();
