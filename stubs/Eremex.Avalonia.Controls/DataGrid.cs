@@ -20,10 +20,9 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
         public object Row { get; } = row;
     }
 
-    public class DataGridCellEventArgsBase(GridColumn column, object row) : EventArgs
+    public class DataGridCellEventArgsBase(GridColumn column) : EventArgs
     {
         public GridColumn Column { get; } = column;
-        public object Row { get; } = row;
     }
 
     public class DataGridControl : global::Avalonia.Controls.DataGrid
@@ -56,7 +55,7 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
         public bool AllowImmediateEditorValuePosting { get; set; }
         public bool AllowSorting { get => CanUserSortColumns; set => CanUserSortColumns = value; }
 
-        internal void RaiseCellValueChanged(GridColumn column, object row) => CellValueChanged?.Invoke(this, new DataGridCellEventArgsBase(column, row));
+        internal void RaiseCellValueChanged(GridColumn column) => CellValueChanged?.Invoke(this, new DataGridCellEventArgsBase(column));
 
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {
@@ -91,9 +90,9 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
             {
                 editor.PropertyChanged += (_, e) =>
                 {
-                    if (e.Property == BaseEditor.EditorValueProperty && editor.IsKeyboardFocusWithin && content.DataContext is GridCellData data)
+                    if (e.Property == BaseEditor.EditorValueProperty && editor.IsKeyboardFocusWithin)
                     {
-                        (OwningGrid as DataGridControl)?.RaiseCellValueChanged(this, data.Row);
+                        (OwningGrid as DataGridControl)?.RaiseCellValueChanged(this);
                     }
                 };
             }

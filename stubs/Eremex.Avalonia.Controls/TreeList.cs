@@ -68,7 +68,7 @@ namespace Eremex.AvaloniaUI.Controls.TreeList
         public bool AutoExpandAllNodes { get; set; }
 
         /// <summary>Starts dragging the selected items: raises StartDrag, and unless it is cancelled, DragDrop.DoDragDrop.</summary>
-        public async void BeginDrag(PointerEventArgs pointer)
+        private async void BeginDrag(PointerEventArgs pointer)
         {
             var args = new TreeListStartDragEventArgs(SelectedItems.Cast<object>().Select(item => new TreeListNode(item)).ToList());
             StartDrag?.Invoke(this, args);

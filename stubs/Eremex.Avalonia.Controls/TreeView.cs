@@ -122,8 +122,6 @@ namespace Eremex.AvaloniaUI.Controls.TreeList
         public bool AutoExpandAllNodes { get; set; }
         public bool ShowExpandButtons { get; set; }
 
-        public SearchPanel SearchPanel => searchPanel;
-
         protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
         {
             base.OnPropertyChanged(change);
