@@ -1,6 +1,6 @@
 // Stand-in for the Eremex data grid (Eremex.Avalonia.Controls, not served here): Avalonia's DataGrid with
 // template columns. Every cell sees its item as `Row`; a column with only a FieldName gets a text or spin editor
-// bound to that field. A user's edit of a cell's editor raises CellValueChanged.
+// bound to that field. A user's edit of a cell's editor (typed, or picked from its open list) raises CellValueChanged.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -90,7 +90,7 @@ namespace Eremex.AvaloniaUI.Controls.DataGrid
             {
                 editor.PropertyChanged += (_, e) =>
                 {
-                    if (e.Property == BaseEditor.EditorValueProperty && editor.IsKeyboardFocusWithin)
+                    if (e.Property == BaseEditor.EditorValueProperty && (editor.IsKeyboardFocusWithin || editor is ComboBox { IsDropDownOpen: true }))
                     {
                         (OwningGrid as DataGridControl)?.RaiseCellValueChanged(this);
                     }

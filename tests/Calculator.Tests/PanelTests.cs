@@ -50,6 +50,18 @@ public class PanelTests
 
     private static Channel Line1(PanelConfigurationViewModel panel) => panel.Panel.Channels[0];
 
+    /// <summary>
+    /// Clicks the middle of this control with the mouse, in whichever window or popup shows it.
+    /// </summary>
+    private static void Click(Control control)
+    {
+        var topLevel = TopLevel.GetTopLevel(control)!;
+        topLevel.UpdateLayout();
+        var point = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), topLevel)!.Value;
+        topLevel.MouseDown(point, MouseButton.Left);
+        topLevel.MouseUp(point, MouseButton.Left);
+    }
+
     [AvaloniaFact]
     public async Task AddDevices_StandOnTheSelectedLineOrUnderABranchingIsolator_Numbered()
     {
@@ -169,6 +181,7 @@ public class PanelTests
         await panel.ChangeDeviceTypeCommand.ExecuteAsync(null);
 
         Assert.Equal((EDeviceType.AMC_44, 8), (device.Name, device.AddressesUsed));
+        Assert.True(view.GetLogicalDescendants().OfType<Button>().Single(button => button.Command == panel.EditUsedAddressesCountCommand).IsEffectivelyEnabled);
         Assert.Equal(8, panel.CountAddress);
         Assert.Equal(1.5, panel.LineICommon);
     }
@@ -313,10 +326,12 @@ public class PanelTests
         length.Value = 100;
         Assert.Equal((100d, 110d), (first.TotalLength, Line1(panel).Children[1].TotalLength));
 
+        // The first device's cable is picked from its cell's list with the mouse: the list opens, an item is clicked.
         var cable = grid.GetVisualDescendants().OfType<ComboBoxEditor>().First();
-        cable.Focus();
-        cable.SelectedItem = panel.Cables[1];
-        Assert.Same(panel.Cables[1], first.Cable);
-        Assert.Equal(8.74, panel.LineR1);
+        Click(cable);
+        Click(cable.GetLogicalDescendants().OfType<ComboBoxItem>().First(item => item.Content == panel.Cables[4]));
+        Assert.Same(panel.Cables[4], first.Cable);
+        Assert.Equal((2.52, 3.78), (first.FullLineResistance, Line1(panel).Children[1].FullLineResistance));
+        Assert.Equal(3.78, panel.LineR1);
     }
 }

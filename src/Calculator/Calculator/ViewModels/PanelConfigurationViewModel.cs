@@ -415,6 +415,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
         Calc();
         CalcCountAddress();
+        EditUsedAddressesCountCommand.NotifyCanExecuteChanged();
     }
 
     [RelayCommand]
