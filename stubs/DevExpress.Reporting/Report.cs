@@ -57,6 +57,11 @@ namespace DevExpress.XtraReports.UI
                     pages.Row(text, isCaption);
                 }
             }
+            if (document.PageCount == 0)
+            {
+                // A report with no records is a document too: one empty page.
+                pages.NewPage();
+            }
             document.Save(stream, false);
             return Task.CompletedTask;
         }
@@ -64,7 +69,7 @@ namespace DevExpress.XtraReports.UI
         public Task ExportToXlsxAsync(Stream stream)
         {
             var lines = Sections().SelectMany(section => section.Append((Cells: new List<string>(), IsCaption: false))).Select(line => line.Cells).ToList();
-            var width = lines.Max(line => line.Count);
+            var width = lines.Select(line => line.Count).DefaultIfEmpty(0).Max();
             var rows = lines.Select(line => Enumerable.Range(0, width)
                 .ToDictionary(column => $"C{column}", column => column < line.Count ? Cell(line[column]) : (object?)null)).ToList();
             return stream.SaveAsAsync(rows, printHeader: false, sheetName: layout.Attribute("Sheet")?.Value ?? "Report");
@@ -158,6 +163,17 @@ namespace DevExpress.XtraReports.UI
                     else
                     {
                         lines[^1] = joined;
+                    }
+                    // A word wider than the column breaks inside it.
+                    while (lines[^1].Length > 1 && graphics!.MeasureString(lines[^1], face).Width > width)
+                    {
+                        var cut = lines[^1].Length - 1;
+                        while (cut > 1 && graphics.MeasureString(lines[^1][..cut], face).Width > width)
+                        {
+                            cut--;
+                        }
+                        lines.Add(lines[^1][cut..]);
+                        lines[^2] = lines[^2][..cut];
                     }
                 }
                 return lines;

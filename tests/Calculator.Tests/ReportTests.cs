@@ -59,4 +59,19 @@ public class ReportTests
         Assert.Contains(rows, row => row.SequenceEqual(["в дежурном режиме, мА", 40d, 250d]));
         Assert.Equal(2, rows.Count(row => row.Count > 2 && Equals(row[2], "МС")));
     }
+
+    [AvaloniaFact]
+    public async Task ExportWithNoPanel_WritesAnEmptyReportOfEachKind_AndTheProgramGoesOn()
+    {
+        var (window, viewModel) = TestApp.StartMainWindow();
+        var pdfPath = ReportPath("pdf");
+        await TestApp.OkToMessageBoxesDuring(() => viewModel.PdfReportCommand.ExecuteAsync(window));
+        var xlsxPath = ReportPath("xlsx");
+        await TestApp.OkToMessageBoxesDuring(() => viewModel.XlsxReportCommand.ExecuteAsync(window));
+
+        using var pdf = PdfDocument.Open(pdfPath);
+        Assert.Empty(Assert.Single(pdf.GetPages()).GetWords());
+        Assert.Empty(MiniExcel.Query(xlsxPath));
+        Assert.True(window.IsVisible);
+    }
 }
