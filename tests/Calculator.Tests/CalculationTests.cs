@@ -80,6 +80,14 @@ public class CalculationTests
         Assert.Equal([7.5, 0.5, 7.5, 12.5], new[] { tee.ConsumptionFaultProtectionAlarm, smoke.ConsumptionFaultProtectionAlarm, mark.ConsumptionFaultProtectionAlarm, light.ConsumptionFaultProtectionAlarm });
         Assert.Equal([0.009, 0.011, 0.013, 0.015], new[] { tee.Voltage, smoke.Voltage, mark.Voltage, light.Voltage });
         Assert.Equal(3, panel.CountAddress);
+
+        // The branch stands before the line's last isolator: its isolator opens when the branch's normal current (1.5) is below its own (2).
+        var (smoke2, mark2) = (D(EDeviceType.IPD_SHA), D(EDeviceType.AM_NO));
+        var tee2 = D(EDeviceType.ISO_FP_T, 10, smoke2, mark2);
+        var isolator = D(EDeviceType.ISO_FP);
+        Compute(false, 0, tee2, isolator, D(EDeviceType.AVO_5));
+
+        Assert.Equal([2.2, 0, 0, 2.35], new[] { tee2.ConsumptionFaultProtection, smoke2.ConsumptionFaultProtection, mark2.ConsumptionFaultProtection, isolator.ConsumptionFaultProtection });
     }
 
     [Fact]

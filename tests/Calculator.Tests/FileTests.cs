@@ -58,6 +58,22 @@ public class FileTests
         viewModel.SaveCurrentFileConfigurationCommand.Execute(null);
         Dispatcher.UIThread.RunJobs();
         Assert.Contains("\"Name\": \"ЦБ-2\"", File.ReadAllText(path));
+
+        // The file's folder is gone: saving says it could not, and the program goes on.
+        var folder = Directory.CreateTempSubdirectory("calculator-").FullName;
+        TestStorageProvider.NextPath = Path.Combine(folder, "config.txt");
+        await viewModel.SaveConfigurationCommand.ExecuteAsync(null);
+        Directory.Delete(folder, true);
+        TestStorageProvider.NextPath = null;
+        string message = null;
+        TestApp.OnDialog<Window>(box =>
+        {
+            message = string.Join(" ", box.GetLogicalDescendants().OfType<TextBlock>().Select(text => text.Text));
+            TestApp.Press(box, "ОК");
+        });
+        viewModel.SaveCurrentFileConfigurationCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Contains("Не удалось сохранить файл", message);
     }
 
     [AvaloniaFact]
@@ -133,7 +149,7 @@ public class FileTests
     }
 
     [AvaloniaFact]
-    public async Task Closing_AnUnchangedSavedFile_ClosesWithoutAsking()
+    public async Task Closing_AnUnchangedSavedFile_ClosesWithoutAsking_AFileThatCannotBeReadAsks()
     {
         var (window, viewModel) = TestApp.StartMainWindow();
         await MainWindowTests.AddPanel(viewModel, "ЦБ-1");
@@ -143,5 +159,15 @@ public class FileTests
         window.Close();
 
         Assert.False(window.IsVisible);
+
+        // The saved file can no longer be read: closing asks, as for unsaved changes.
+        (window, viewModel) = TestApp.StartMainWindow();
+        await MainWindowTests.AddPanel(viewModel, "ЦБ-1");
+        TestStorageProvider.NextPath = TempFile();
+        await viewModel.SaveConfigurationCommand.ExecuteAsync(null);
+        File.Delete(viewModel.FilePath);
+        TestApp.AnswerMessageBox("Отмена");
+        window.Close();
+        Assert.True(window.IsVisible);
     }
 }

@@ -138,6 +138,16 @@ public class PanelTests
         Assert.Equal(1, panel.CountAddress);
         Assert.Equal(0.3, panel.LineICommon);
         Assert.Equal(10, kept.TotalLength);
+
+        // A selection that holds a line as well: the line stays, every selected device goes.
+        Select(view, line);
+        await DeviceSteps.AddDevices(panel, EDeviceType.AM_NO, 2);
+        Select(view, line.Children[0], line, line.Children[2]);
+        TestApp.AnswerMessageBox("Да");
+        panel.DeleteDeviceCommand.Execute(null);
+
+        Assert.Equal(EDeviceType.AM_NO, Assert.Single(line.Children).Name);
+        Assert.Equal((1, 1.2, 1), (panel.CountAddress, panel.LineICommon, line.Children[0].AlternationCount));
     }
 
     [AvaloniaFact]
@@ -234,6 +244,24 @@ public class PanelTests
         var child = line.Children[0].Children[0];
         Assert.All(new[] { line.Children[0], child }, device => Assert.Equal((cable, 50d), (device.Cable, device.LineLength)));
         Assert.Equal(100, child.TotalLength);
+
+        // A line that has no last cable, as a file saved without it brings it back: picked in the dialog, it shows the first cable, and its devices get that one.
+        var line2 = panel.Panel.Channels[1];
+        Select(view, line2);
+        await DeviceSteps.AddDevices(panel, EDeviceType.IPD_SHA, cable: panel.Cables[2].Name);
+        line2.LastAddedCableItem = null;
+        Select(view, line);
+        TestApp.OnDialog<ChangeCableParametersWindow>(dialog =>
+        {
+            var lines = dialog.GetLogicalDescendants().OfType<ComboBoxEditor>().First();
+            Click(lines);
+            Click(lines.GetLogicalDescendants().OfType<ComboBoxItem>().First(item => item.Content == line2));
+            Click(dialog.GetLogicalDescendants().OfType<CheckBox>().First());
+            TestApp.Press(dialog, "Изменить");
+        });
+        await panel.EditCableCommand.ExecuteAsync(null);
+
+        Assert.Same(panel.Cables[0], line2.Children[0].Cable);
     }
 
     [AvaloniaFact]

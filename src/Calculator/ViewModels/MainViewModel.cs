@@ -187,15 +187,24 @@ public partial class MainViewModel : ViewModelBase
             if (path is null) return string.Empty;
         }
 
-        if (File.Exists(path))
+        try
         {
-            File.Delete(path);
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            using StreamWriter streamWriter = new(new FileStream(path, FileMode.CreateNew) , Encoding.UTF8);
+            streamWriter.Write(JsonConvert.SerializeObject(CurrentConfiguration, Formatting.Indented, new JsonSerializerSettings
+            {
+                PreserveReferencesHandling = PreserveReferencesHandling.Objects
+            }));
         }
-        using StreamWriter streamWriter = new(new FileStream(path, FileMode.CreateNew) , Encoding.UTF8);
-        streamWriter.Write(JsonConvert.SerializeObject(CurrentConfiguration, Formatting.Indented, new JsonSerializerSettings
+        catch
         {
-            PreserveReferencesHandling = PreserveReferencesHandling.Objects
-        }));
+            MxMessageBox.Show(null, "Не удалось сохранить файл", "ERROR",
+                  MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxResult.OK);
+            return string.Empty;
+        }
 
         FilePath = path;
         FileName = path;
@@ -225,15 +234,24 @@ public partial class MainViewModel : ViewModelBase
             FilePath = path;
         }
 
-        if (File.Exists(FilePath))
+        try
         {
-            File.Delete(FilePath);
+            if (File.Exists(FilePath))
+            {
+                File.Delete(FilePath);
+            }
+            using StreamWriter streamWriter = new(new FileStream(FilePath, FileMode.CreateNew) , Encoding.UTF8);
+            streamWriter.Write(JsonConvert.SerializeObject(CurrentConfiguration, Formatting.Indented, new JsonSerializerSettings
+            {
+                PreserveReferencesHandling = PreserveReferencesHandling.Objects
+            }));
         }
-        using StreamWriter streamWriter = new(new FileStream(FilePath, FileMode.CreateNew) , Encoding.UTF8);
-        streamWriter.Write(JsonConvert.SerializeObject(CurrentConfiguration, Formatting.Indented, new JsonSerializerSettings
+        catch
         {
-            PreserveReferencesHandling = PreserveReferencesHandling.Objects
-        }));
+            MxMessageBox.Show(null, "Не удалось сохранить файл", "ERROR",
+                  MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxResult.OK);
+            return;
+        }
 
         FileName = FilePath;
     }
@@ -302,9 +320,9 @@ public partial class MainViewModel : ViewModelBase
             CurrentConfiguration.Panels.Remove(SelectedPanel!.Panel);
             Panels.Remove(SelectedPanel);
             SelectedPanel = Panels.FirstOrDefault();
+            AddPanelCommand.NotifyCanExecuteChanged();
+            PastePanelCommand.NotifyCanExecuteChanged();
         });
-        AddPanelCommand.NotifyCanExecuteChanged();
-        PastePanelCommand.NotifyCanExecuteChanged();
     }
 
     private bool CanRemovePanel => SelectedPanel is not null;
@@ -394,7 +412,7 @@ public partial class MainViewModel : ViewModelBase
         }
         catch
         {
-            return true;
+            return false;
         }
     }
 
@@ -452,11 +470,11 @@ public partial class MainViewModel : ViewModelBase
             await using (var stream = await file.OpenWriteAsync())
             {
                 await stream.WriteAsync(ms.ToArray());
-                Process.Start(new ProcessStartInfo(file.Path.LocalPath)
-                {
-                    UseShellExecute = true
-                });
             }
+            Process.Start(new ProcessStartInfo(file.Path.LocalPath)
+            {
+                UseShellExecute = true
+            });
         }
         catch (IOException)
         {
@@ -475,7 +493,7 @@ public partial class MainViewModel : ViewModelBase
     private XtraReport GetReport()
     {
         var report = new XtraReport();
-        var resStream = AssetLoader.Open(new Uri("avares://Calculator/Assets/Report/Report.repx"));
+        using var resStream = AssetLoader.Open(new Uri("avares://Calculator/Assets/Report/Report.repx"));
         var res = JsonConvert.SerializeObject(Panels.Select(item => new Models.Report.Configuration(item)).ToList(),
             Formatting.Indented);
         

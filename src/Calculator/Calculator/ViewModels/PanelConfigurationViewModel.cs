@@ -305,7 +305,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
         {
             if (selectedElementItem is not Device device)
             {
-                return;
+                continue;
             }
 
             device.SublineRootElement.Children.Remove(device);

@@ -23,7 +23,7 @@ namespace Calculator.Common.Converters
         /// <returns></returns>
         public object? Convert(IList<object?> values, Type targetType, object? parameter, CultureInfo culture)
         {
-            if (values.Count < 2 || values[0] == AvaloniaProperty.UnsetValue)
+            if (values.Count < 2 || values[0] is not double || values[^1] is not double)
             {
                 return null;
             }

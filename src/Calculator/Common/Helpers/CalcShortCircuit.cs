@@ -273,7 +273,7 @@ internal static class CalcShortCircuit
             return;
         }
 
-        sumChild = GetIAlarmChildren(device);
+        sumChild = GetIChildren(device);
         if (CalcIShortCircuitLine(device, ref totalConsumptionIKZ, isChildMin is false || sumChild > device.DeviceItem.ConsumptionFaultProtection) is false)
             return;
 

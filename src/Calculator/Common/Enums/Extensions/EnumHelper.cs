@@ -8,7 +8,7 @@ namespace Calculator.Common.Enums.Extensions
     {
         private static string LookupResource(IReflect resourceManagerProvider, string resourceKey)
         {
-            var resourceKeyProperty = resourceManagerProvider.GetProperty(resourceKey, BindingFlags.Static | BindingFlags.Public, null, typeof(string), Type.EmptyTypes, null);
+            var resourceKeyProperty = resourceKey is null ? null : resourceManagerProvider.GetProperty(resourceKey, BindingFlags.Static | BindingFlags.Public, null, typeof(string), Type.EmptyTypes, null);
             if (resourceKeyProperty == null)
             {
                 return resourceKey;

@@ -86,6 +86,6 @@ public partial class CableChangeParametersWindowViewModel : ViewModelBase
 
     partial void OnSelectedChannelChanged(Channel oldValue, Channel newValue)
     {
-        Cable = newValue.LastAddedCableItem;
+        Cable = newValue.LastAddedCableItem ?? Cables?.First();
     }
 }
