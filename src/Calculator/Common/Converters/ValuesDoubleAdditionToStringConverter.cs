@@ -1,4 +1,3 @@
-using Avalonia;
 using Avalonia.Data.Converters;
 
 using System;
