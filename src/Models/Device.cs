@@ -52,27 +52,27 @@ public partial class Device : PanelChild
     {
         var propertyParams = new Dictionary<string, (double MaxValue, double CurrentValue)>
         {
-            [nameof(TotalLength)] = (3000d, TotalLength),
-            [nameof(LineLength)] = (3000d, LineLength),
-            [nameof(FullLineResistance)] = (200d, FullLineResistance),
-            [nameof(Voltage)] = (6d, Voltage),
-            [nameof(VoltageAlarm)] = (6d, VoltageAlarm),
-            [nameof(Consumption)] = (250d, Consumption),
-            [nameof(ConsumptionAlarm)] = (250d, ConsumptionAlarm),
-            [nameof(ConsumptionFaultProtection)] = (250d, ConsumptionFaultProtection),
+            [nameof(TotalLength)] = (ValidationParameterLimits.LimitLineCableLength, TotalLength),
+            [nameof(LineLength)] = (ValidationParameterLimits.LimitLineCableLength, LineLength),
+            [nameof(FullLineResistance)] = (ValidationParameterLimits.LimitR, FullLineResistance),
+            [nameof(Voltage)] = (ValidationParameterLimits.LimitV, Voltage),
+            [nameof(VoltageAlarm)] = (ValidationParameterLimits.LimitV, VoltageAlarm),
+            [nameof(Consumption)] = (ValidationParameterLimits.LimitI, Consumption),
+            [nameof(ConsumptionAlarm)] = (ValidationParameterLimits.LimitI, ConsumptionAlarm),
+            [nameof(ConsumptionFaultProtection)] = (ValidationParameterLimits.LimitI, ConsumptionFaultProtection),
         };
 
         ClearErrors(property);
 
         if (propertyParams[property].CurrentValue > propertyParams[property].MaxValue)
         {
-            AddError(property, "Превышен допустимый параметр!");
+            AddError(property, ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (PropertyErrors.Any(pError => pError.Key != nameof(NameString) && pError.Key != nameof(Name)))
         {
-            AddError(nameof(NameString), "У элемента некорректные параметры!");
-            AddError(nameof(Name), "У элемента некорректные параметры!");
+            AddError(nameof(NameString), ValidationErrorTextLines.GeneralElementError);
+            AddError(nameof(Name), ValidationErrorTextLines.GeneralElementError);
         }
         else
         {

@@ -47,5 +47,5 @@ public partial class ChangeDeviceWindowViewModel : ViewModelBase
 
     private readonly int _occupiedAddresses;
 
-    private bool CanUpdate() => NewDeviceType != null && UsedAddress - Device.AddressesUsed + _occupiedAddresses <= 255;
+    private bool CanUpdate() => NewDeviceType != null && UsedAddress - Device.AddressesUsed + _occupiedAddresses <= ValidationParameterLimits.LimitDevices;
 }

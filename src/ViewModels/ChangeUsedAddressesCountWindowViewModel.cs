@@ -4,6 +4,7 @@ using System.Linq;
 using Avalonia.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Calculator.Common.Items;
 using Calculator.Models;
 
 namespace Calculator.ViewModels;
@@ -34,7 +35,7 @@ public partial class ChangeUsedAddressesCountWindowViewModel : ViewModelBase
         this.devices = devices;
         CurrentAddressCount = currentAddressCount;
         addressesAvailable =
-            255 - (currentAddressCount - devices.Sum(device => device.AddressesUsed));
+            ValidationParameterLimits.LimitDevices - (currentAddressCount - devices.Sum(device => device.AddressesUsed));
         GetMaxAddressesAllowed();
 
         NewAddressedUsedValue = MaximumAddressesPerDeviceAvailable;

@@ -32,21 +32,21 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
     /// <summary>
     /// Ограничение тока в кольце
     /// </summary>
-    public double LimitI => 250;
+    public double LimitI => ValidationParameterLimits.LimitI;
 
-    public double LimitR => 200;
+    public double LimitR => ValidationParameterLimits.LimitR;
 
-    public double LimitV => 6;
+    public double LimitV => ValidationParameterLimits.LimitV;
 
     /// <summary>
     /// Ограничение устройств на линии
     /// </summary>
-    public int LimitDevices => 255;
+    public int LimitDevices => ValidationParameterLimits.LimitDevices;
 
     /// <summary>
     /// Ограничение длины кабеля
     /// </summary>
-    public double LimitCableLength => 3000;
+    public double LimitCableLength => ValidationParameterLimits.LimitLineCableLength;
 
     [ObservableProperty]
     private ObservableCollection<Device> devices = [];
@@ -218,7 +218,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
     private bool CanPasteDevice()
     {
-        return SelectedElement is not null && 255 - CountAddress >= CalcCopiedDevicesAddresses() && CopiedDevices.Count > 0;
+        return SelectedElement is not null && LimitDevices - CountAddress >= CalcCopiedDevicesAddresses() && CopiedDevices.Count > 0;
     }
     private int CalcCopiedDevicesAddresses()
     {
@@ -290,7 +290,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
     private bool CanAddDevice()
     {
-        return CountAddress < 255;
+        return CountAddress < LimitDevices;
     }
 
     [RelayCommand(CanExecute = nameof(CanDeleteDevice))]
@@ -855,42 +855,42 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
         // Без учета ответвлений
         if (LineICommon > LimitI)
         {
-            AddError(nameof(LineICommon), "Превышен допустимый параметр!");
+            AddError(nameof(LineICommon), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineIAlarmCommon > LimitI)
         {
-            AddError(nameof(LineIAlarmCommon), "Превышен допустимый параметр!");
+            AddError(nameof(LineIAlarmCommon), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineIKZCommon > LimitI)
         {
-            AddError(nameof(LineIKZCommon), "Превышен допустимый параметр!");
+            AddError(nameof(LineIKZCommon), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineIKZAlarmCommon > LimitI)
         {
-            AddError(nameof(LineIKZAlarmCommon), "Превышен допустимый параметр!");
+            AddError(nameof(LineIKZAlarmCommon), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineRCommon > LimitR)
         {
-            AddError(nameof(LineRCommon), "Превышен допустимый параметр!");
+            AddError(nameof(LineRCommon), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (Voltage > LimitV)
         {
-            AddError(nameof(Voltage), "Превышен допустимый параметр!");
+            AddError(nameof(Voltage), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineCableLength1 > LimitCableLength)
         {
-            AddError(nameof(LineCableLength1), "Превышен допустимый параметр!");
+            AddError(nameof(LineCableLength1), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
 
         if (LineCableLength2 > LimitCableLength)
         {
-            AddError(nameof(LineCableLength2), "Превышен допустимый параметр!");
+            AddError(nameof(LineCableLength2), ValidationErrorTextLines.ErrorParameterTooHigh);
         }
     }
 
