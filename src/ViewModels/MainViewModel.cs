@@ -292,8 +292,7 @@ public partial class MainViewModel : ViewModelBase
         var panel = new PanelConfigurationViewModel(CurrentConfiguration.Panels.Last(), CurrentConfiguration.Cables);
         views[panel] = new PanelConfiguration() {DataContext = panel};
         Panels.Add(panel);
-        var last = Panels.Last();
-        SelectedPanel = last;
+        SelectedPanel = Panels.Last();
 
         AddPanelCommand.NotifyCanExecuteChanged();
         PastePanelCommand.NotifyCanExecuteChanged();
@@ -347,8 +346,7 @@ public partial class MainViewModel : ViewModelBase
         var viewModel = new PanelConfigurationViewModel(CurrentConfiguration.Panels.Last(), CurrentConfiguration.Cables);
         views[viewModel] = new PanelConfiguration() {DataContext = viewModel};
         Panels.Add(viewModel);
-        var last = Panels.Last();
-        SelectedPanel = last;
+        SelectedPanel = Panels.Last();
 
         AddPanelCommand.NotifyCanExecuteChanged();
         PastePanelCommand.NotifyCanExecuteChanged();

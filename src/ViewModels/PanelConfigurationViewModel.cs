@@ -168,7 +168,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
         if (Panel.Channels.Count > 1)
         {
-            Line2Name = Panel.Channels.Count > 1 ? Panel.Channels[1].NameString : string.Empty;
+            Line2Name = Panel.Channels[1].NameString;
         }
 
         selectedElements.CollectionChanged += SelectedElements_OnCollectionChanged;

@@ -57,8 +57,8 @@ namespace Calculator.Common.Helpers
 
                     if ((currentDevice.Children != null) && (currentDevice.Children.Count > 0))
                     {
-                        voltageFromStart += ((double)consumption / 1000.0) * currentResistance;
-                        voltageFromEnd += ((double)consumptionAlarm / 1000.0) * currentResistance;
+                        voltageFromStart += (consumption / 1000.0) * currentResistance;
+                        voltageFromEnd += (consumptionAlarm / 1000.0) * currentResistance;
                        
                         var tempCons = Math.Round(currentDevice.Children.Sum(item => item.DeviceItem.Consumption), 2);
                         var tempConsAlarm = Math.Round(currentDevice.Children.Sum(item => item.DeviceItem.ConsumptionAlarm), 2);
@@ -88,8 +88,8 @@ namespace Calculator.Common.Helpers
                     }
                     else
                     {
-                        voltageFromStart += ((double)consumption / 1000.0) * currentResistance;
-                        voltageFromEnd += ((double)consumptionAlarm / 1000.0) * currentResistance;
+                        voltageFromStart += (consumption / 1000.0) * currentResistance;
+                        voltageFromEnd += (consumptionAlarm / 1000.0) * currentResistance;
 
                         consumption = Math.Round(consumption - currentDevice.DeviceItem.Consumption, 2);
                         consumptionAlarm = Math.Round(consumptionAlarm - currentDevice.DeviceItem.ConsumptionAlarm, 2);
@@ -143,8 +143,8 @@ namespace Calculator.Common.Helpers
         private static void UpdateVoltageChildren(Device device, ref double voltage, ref double voltageAlarm, ref double consumption, ref double consumptionAlarm, 
             ref double maxVoltage, ref double maxVoltageAlarm)
         {
-            voltage = voltage + ((double)consumption / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
-            voltageAlarm = voltageAlarm + ((double)consumptionAlarm / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
+            voltage = voltage + (consumption / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
+            voltageAlarm = voltageAlarm + (consumptionAlarm / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
 
             var tempCons = Math.Round(device.Children.Sum(item => item.DeviceItem.Consumption), 2);
             var tempConsAlarm = Math.Round(device.Children.Sum(item => item.DeviceItem.ConsumptionAlarm), 2);
@@ -187,8 +187,8 @@ namespace Calculator.Common.Helpers
         private static void UpdateVoltage(Device device, ref double voltage, ref double voltageAlarm, ref double consumption, ref double consumptionAlarm, 
             ref double maxVoltage, ref double maxVoltageAlarm)
         {
-            voltage = voltage + ((double)consumption / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
-            voltageAlarm = voltageAlarm + ((double)consumptionAlarm / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
+            voltage = voltage + (consumption / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
+            voltageAlarm = voltageAlarm + (consumptionAlarm / 1000.0) * (device.TotalResistance + device.DeviceItem.ResistanceFaultProtection);
 
             consumption = Math.Round(consumption - device.DeviceItem.Consumption, 2);
             consumptionAlarm = Math.Round(consumptionAlarm - device.DeviceItem.ConsumptionAlarm, 2);
