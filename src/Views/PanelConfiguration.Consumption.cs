@@ -62,7 +62,7 @@ public partial class PanelConfiguration : UserControl
         Grid.SetColumn(alarm, 1);
         grid.Children.Add(alarm);
 
-        var shortCircuit = CreateHeaderText("ShortСircuit");
+        var shortCircuit = CreateHeaderText("ShortCircuit");
         Grid.SetRow(shortCircuit, 1);
         Grid.SetColumn(shortCircuit, 2);
         grid.Children.Add(shortCircuit);

@@ -18,8 +18,8 @@ public class Configuration
         [
             new(ResManager.TotalConsumptionNorm, panel.LineICommon, panel.LimitI),
             new(ResManager.TotalConsumptionAlarm, panel.LineIAlarmCommon, panel.LimitI),
-            new(ResManager.TotalConsumptionShortСircuit, panel.LineIKZCommon, panel.LimitI),
-            new(ResManager.TotalConsumptionShortСircuitAlarm, panel.LineIKZAlarmCommon, panel.LimitI),
+            new(ResManager.TotalConsumptionShortCircuit, panel.LineIKZCommon, panel.LimitI),
+            new(ResManager.TotalConsumptionShortCircuitAlarm, panel.LineIKZAlarmCommon, panel.LimitI),
             new(ResManager.TotalResistancePanel, panel.LineRCommon, panel.LimitR),
             new(ResManager.TotalVoltage, panel.Voltage, panel.LimitV),
             new(ResManager.TotalUsedAddresses, panel.CountAddress, panel.LimitDevices),

@@ -56,7 +56,7 @@ namespace Calculator.Assets.Languages
         public static string LineRValueShort { get; } = "{0} Ом";
         public static string Norm { get; } = "Деж. реж.";
         public static string Alarm { get; } = "Трев. реж.";
-        public static string ShortСircuit { get; } = "Сраб. ИКЗ";
+        public static string ShortCircuit { get; } = "Сраб. ИКЗ";
         public static string UsedAddresses { get; } = "Кол-во занимаемых адресов";
         public static string Address { get; } = "Адреса:";
         public static string AddressTaken { get; } = "{0}/255";
@@ -85,8 +85,8 @@ namespace Calculator.Assets.Languages
         public static string Scheme { get; } = "Схема";
         public static string TotalConsumptionNorm { get; } = "в дежурном режиме, мА";
         public static string TotalConsumptionAlarm { get; } = "в тревожном режиме, мА";
-        public static string TotalConsumptionShortСircuit { get; } = "в дежурном режиме с учетом активированных ИКЗ, мА";
-        public static string TotalConsumptionShortСircuitAlarm { get; } = "в тревожном режиме с учетом активированных ИКЗ, мА";
+        public static string TotalConsumptionShortCircuit { get; } = "в дежурном режиме с учетом активированных ИКЗ, мА";
+        public static string TotalConsumptionShortCircuitAlarm { get; } = "в тревожном режиме с учетом активированных ИКЗ, мА";
         public static string Limitation { get; } = "Ограничение";
         public static string PanelLineConfig { get; } = "Топология линии \"ША\"";
         //MAIN WINDOW COLUMN NAMES
