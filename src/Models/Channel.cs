@@ -16,13 +16,13 @@ public partial class Channel : PanelChild
     [JsonIgnore]
     public List<Device> AllDevice => Children.SelectMany(item =>
     {
-        var d = new List<Device> { item };
+        var devices = new List<Device> { item };
         if (item.Children.Any())
         {
-            d.AddRange(item.Children);
+            devices.AddRange(item.Children);
         }
 
-        return d;
+        return devices;
     }).ToList();
 
 

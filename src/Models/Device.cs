@@ -22,7 +22,7 @@ public partial class Device : PanelChild
 
     public Device Clone(PanelChild parent)
     {
-        var deviceItem = new Device
+        var clone = new Device
         {
             Name = Name,
             AlternationCount = AlternationCount,
@@ -42,10 +42,10 @@ public partial class Device : PanelChild
 
         foreach (var child in Children)
         {
-            deviceItem.Children.Add(child.Clone(deviceItem));
+            clone.Children.Add(child.Clone(clone));
         }
 
-        return deviceItem;
+        return clone;
     }
 
     private void ValidateElement(string property)

@@ -615,12 +615,12 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
             if (subChild.Children.Any())
             {
-                CalcChildredCountAddress(subChild);
+                CalcChildrenCountAddress(subChild);
             }
         }
     }
 
-    private void CalcChildredCountAddress(PanelChild device)
+    private void CalcChildrenCountAddress(PanelChild device)
     {
         foreach (var childrenItem in device.Children)
         {
@@ -628,7 +628,7 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
 
             if (childrenItem.Children.Any())
             {
-                CalcChildredCountAddress(childrenItem);
+                CalcChildrenCountAddress(childrenItem);
             }
         }
     }
@@ -797,27 +797,27 @@ public partial class PanelConfigurationViewModel : ViewModelBase, INotifyDataErr
         }
     }
 
-    private void Drop(PanelChild sourceItem, Device targetItem)
+    private void Drop(PanelChild target, Device droppedDevice)
     {
-        if (sourceItem is Channel channel)
+        if (target is Channel channel)
         {
-            targetItem.SublineRootElement.Children.Remove(targetItem);
-            channel.Children.Insert(0, targetItem);
-            targetItem.SublineRootElement = channel;
+            droppedDevice.SublineRootElement.Children.Remove(droppedDevice);
+            channel.Children.Insert(0, droppedDevice);
+            droppedDevice.SublineRootElement = channel;
         }
-        else if (sourceItem is Device device)
+        else if (target is Device device)
         {
-            if (targetItem.Children.Any() is false && device.DeviceItem.HasChildren && device.SublineRootElement is Channel)
+            if (droppedDevice.Children.Any() is false && device.DeviceItem.HasChildren && device.SublineRootElement is Channel)
             {
-                targetItem.SublineRootElement.Children.Remove(targetItem);
-                sourceItem.Children.Add(targetItem);
-                targetItem.SublineRootElement = sourceItem;
+                droppedDevice.SublineRootElement.Children.Remove(droppedDevice);
+                target.Children.Add(droppedDevice);
+                droppedDevice.SublineRootElement = target;
             }
             else
             {
-                targetItem.SublineRootElement.Children.Remove(targetItem);
-                device.SublineRootElement.Children.Insert(device.SublineRootElement.Children.IndexOf(device) + 1, targetItem);
-                targetItem.SublineRootElement = device.SublineRootElement;
+                droppedDevice.SublineRootElement.Children.Remove(droppedDevice);
+                device.SublineRootElement.Children.Insert(device.SublineRootElement.Children.IndexOf(device) + 1, droppedDevice);
+                droppedDevice.SublineRootElement = device.SublineRootElement;
             }
         }
 

@@ -36,12 +36,12 @@ internal static class CalcShortCircuit
             for (var i = 1; i < devicesHasIKZ.Count; i++)
             {
                 var ind = devicesHasIKZ[i];
-                var s = panel.Channels.First().Children.Take(ind).Skip(devicesHasIKZ[i - 1] + 1).ToList();
-                if (s.Sum(it => it.DeviceItem.Consumption) >= sumChild)
+                var devicesBetweenIsolators = panel.Channels.First().Children.Take(ind).Skip(devicesHasIKZ[i - 1] + 1).ToList();
+                if (devicesBetweenIsolators.Sum(it => it.DeviceItem.Consumption) >= sumChild)
                     continue;
 
-                sumChild = s.Sum(it => it.DeviceItem.Consumption);
-                firstList = s;
+                sumChild = devicesBetweenIsolators.Sum(it => it.DeviceItem.Consumption);
+                firstList = devicesBetweenIsolators;
                 secondList = new List<Device>
                             {
                                 panel.Channels.First().Children[devicesHasIKZ[i-1]],
@@ -56,9 +56,9 @@ internal static class CalcShortCircuit
                         {
                             panel.Channels.First().Children[devicesHasIKZ[0]]
                         };
-            var startSecondInd = panel.Channels.First().Children.Skip(devicesHasIKZ[0] + 1).ToList();
-            var beforeSecondInd = panel.Channels.First().Children.Take(devicesHasIKZ[0]).ToList();
-            firstList = beforeSecondInd.Sum(it => it.DeviceItem.Consumption) > startSecondInd.Sum(it => it.DeviceItem.Consumption) ? startSecondInd : beforeSecondInd;
+            var devicesAfterIsolator = panel.Channels.First().Children.Skip(devicesHasIKZ[0] + 1).ToList();
+            var devicesBeforeIsolator = panel.Channels.First().Children.Take(devicesHasIKZ[0]).ToList();
+            firstList = devicesBeforeIsolator.Sum(it => it.DeviceItem.Consumption) > devicesAfterIsolator.Sum(it => it.DeviceItem.Consumption) ? devicesAfterIsolator : devicesBeforeIsolator;
             splitByHalf = firstList.Sum(item => item.DeviceItem.Consumption) < secondList.Sum(it => it.DeviceItem.ConsumptionFaultProtection);
         }
 
@@ -119,12 +119,12 @@ internal static class CalcShortCircuit
             for (var i = 1; i < devicesHasIKZ.Count; i++)
             {
                 var ind = devicesHasIKZ[i];
-                var s = panel.Channels.First().Children.Take(ind).Skip(devicesHasIKZ[i - 1] + 1).ToList();
-                if (s.Sum(it => it.DeviceItem.ConsumptionAlarm) >= sumChild)
+                var devicesBetweenIsolators = panel.Channels.First().Children.Take(ind).Skip(devicesHasIKZ[i - 1] + 1).ToList();
+                if (devicesBetweenIsolators.Sum(it => it.DeviceItem.ConsumptionAlarm) >= sumChild)
                     continue;
 
-                sumChild = s.Sum(it => it.DeviceItem.ConsumptionAlarm);
-                firstList = s;
+                sumChild = devicesBetweenIsolators.Sum(it => it.DeviceItem.ConsumptionAlarm);
+                firstList = devicesBetweenIsolators;
                 secondList = new List<Device>
                             {
                                 panel.Channels.First().Children[devicesHasIKZ[i-1]],
@@ -139,9 +139,9 @@ internal static class CalcShortCircuit
                         {
                             panel.Channels.First().Children[devicesHasIKZ[0]]
                         };
-            var startSecondInd = panel.Channels.First().Children.Skip(devicesHasIKZ[0] + 1).ToList();
-            var beforeSecondInd = panel.Channels.First().Children.Take(devicesHasIKZ[0]).ToList();
-            firstList = beforeSecondInd.Sum(it => it.DeviceItem.ConsumptionAlarm) > startSecondInd.Sum(it => it.DeviceItem.ConsumptionAlarm) ? startSecondInd : beforeSecondInd;
+            var devicesAfterIsolator = panel.Channels.First().Children.Skip(devicesHasIKZ[0] + 1).ToList();
+            var devicesBeforeIsolator = panel.Channels.First().Children.Take(devicesHasIKZ[0]).ToList();
+            firstList = devicesBeforeIsolator.Sum(it => it.DeviceItem.ConsumptionAlarm) > devicesAfterIsolator.Sum(it => it.DeviceItem.ConsumptionAlarm) ? devicesAfterIsolator : devicesBeforeIsolator;
             splitByHalf = firstList.Sum(item => item.DeviceItem.ConsumptionAlarm) < secondList.Sum(it => it.DeviceItem.ConsumptionFaultProtection);
         }
 

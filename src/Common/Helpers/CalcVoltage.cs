@@ -22,7 +22,7 @@ namespace Calculator.Common.Helpers
         {
             var voltageFromStart = 0.0;
             var voltageFromEnd = 0.0;
-            var debugResistanceVietv = panel.TotalResistance;
+            var panelLineResistance = panel.TotalResistance;
             var activeChannel = panel.Channels.First();
             var nearestDevice = activeChannel.Children.FirstOrDefault();
             if (nearestDevice == null)
@@ -30,7 +30,7 @@ namespace Calculator.Common.Helpers
                 return;
 			}
             if ((nearestDevice.TotalResistance + nearestDevice.DeviceItem.ResistanceFaultProtection) >=
-                (debugResistanceVietv + activeChannel.Children.Last().DeviceItem.ResistanceFaultProtection))
+                (panelLineResistance + activeChannel.Children.Last().DeviceItem.ResistanceFaultProtection))
             {
                 foreach (var device in activeChannel.Children)
                 {
@@ -50,7 +50,7 @@ namespace Calculator.Common.Helpers
                 {
                     var currentDevice = activeChannel.Children[j];
                     var currentResistance = j == (activeChannel.Children.Count - 1)
-                        ? debugResistanceVietv
+                        ? panelLineResistance
                             + currentDevice.DeviceItem.ResistanceFaultProtection
                         : activeChannel.Children[j + 1].TotalResistance
                             + currentDevice.DeviceItem.ResistanceFaultProtection;
@@ -67,16 +67,16 @@ namespace Calculator.Common.Helpers
                         consumptionAlarm = Math.Round(consumptionAlarm - tempConsAlarm - currentDevice.DeviceItem.ConsumptionAlarm, 2);
 
                         var tempVoltageFromStart = voltageFromStart;
-                        var tempVoltageFromEmd = voltageFromEnd;
+                        var tempVoltageFromEnd = voltageFromEnd;
                         foreach (var device in currentDevice.Children)
                         {
                             if ((device.Children != null) && (device.Children.Count > 0))
                             {
-                                UpdateVoltageChildren(device, ref tempVoltageFromStart, ref tempVoltageFromEmd, ref tempCons, ref tempConsAlarm, ref voltage, ref voltageAlarm);
+                                UpdateVoltageChildren(device, ref tempVoltageFromStart, ref tempVoltageFromEnd, ref tempCons, ref tempConsAlarm, ref voltage, ref voltageAlarm);
                             }
                             else
                             {
-                                UpdateVoltage(device, ref tempVoltageFromStart, ref tempVoltageFromEmd, ref tempCons, ref tempConsAlarm, ref voltage, ref voltageAlarm);
+                                UpdateVoltage(device, ref tempVoltageFromStart, ref tempVoltageFromEnd, ref tempCons, ref tempConsAlarm, ref voltage, ref voltageAlarm);
                             }
                         }
 
