@@ -6,7 +6,7 @@ using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Calculator.Common.Converters;
-using Eremex.Avalonia.UI.Controls;
+using Eremex.AvaloniaUI.Controls;
 
 namespace Calculator.Views;
 

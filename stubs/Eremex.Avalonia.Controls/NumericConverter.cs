@@ -3,7 +3,7 @@ using System;
 using System.Globalization;
 using Avalonia.Data.Converters;
 
-namespace Eremex.Avalonia.UI.Controls
+namespace Eremex.AvaloniaUI.Controls
 {
     public class NumericConverter : IValueConverter
     {
