@@ -2,9 +2,6 @@
 // Calculator names, each a blank 16x16 placeholder image.
 using Avalonia;
 using Avalonia.Media;
-using Avalonia.Metadata;
-
-[assembly: XmlnsDefinition("http://schemas.eremexcontrols.net/avalonia/2023", "Eremex.AvaloniaUI")]
 
 namespace Eremex.AvaloniaUI.Icons
 {
